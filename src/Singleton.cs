@@ -1,0 +1,10 @@
+namespace WaDebugTool
+{
+    /// <summary>
+    /// The one shared instance of T.
+    /// </summary>
+    public static class Singleton<T> where T : new()
+    {
+        public static T Instance { get; } = new T();
+    }
+}

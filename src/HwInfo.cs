@@ -167,14 +167,14 @@ namespace WaDebugTool
         public void LoadCPUInfo()
         {
             _cpuinfo.Clear();
+            cores = 0;
             string className = @"Win32_Processor";
             ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"select * from " + className);
             try
             {
                 foreach (ManagementObject managementObject in searcher.Get())
                 {
-                    // Adds up across sockets and is never reset, so calling this again doubles the
-                    // count even though _cpuinfo is cleared.
+                    // Adds up across sockets; reset above with _cpuinfo.
                     cores += int.Parse(managementObject["NumberOfCores"].ToString());
                     foreach (PropertyData propertyData in managementObject.Properties)
                     {

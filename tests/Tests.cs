@@ -100,6 +100,17 @@ namespace WaDebugTool.Tests
             Assert.EndsWith("MB", ram);
             float.Parse(ram.Substring(0, ram.Length - 2));
         }
+
+        [Fact]
+        public void LoadCPUInfoCountsCoresOnce()
+        {
+            HwInfo hw = new HwInfo();
+            int cores = hw.cores;
+            Assert.True(cores > 0);
+            Assert.True(hw._cpuinfo.ContainsKey("NumberOfCores"));
+            hw.LoadCPUInfo();
+            Assert.Equal(cores, hw.cores);
+        }
     }
 
     public class DebugDataTests

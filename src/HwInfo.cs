@@ -87,6 +87,7 @@ namespace WaDebugTool
                 if (key != null) componentPath = key.GetValue(string.Empty).ToString();
             }
             catch { }
+            if (key != null) key.Close();
 
             key = Microsoft.Win32.Registry.LocalMachine;
             // Machine-wide entry is only consulted when the per-user lookup gave no path.
@@ -100,8 +101,7 @@ namespace WaDebugTool
                 catch { }
             }
 
-            // Only the last key held is closed; when the machine-wide lookup is skipped this is
-            // the root key.
+            // When the machine-wide lookup is skipped this is the root key.
             if (key != null) key.Close();
 
             return componentPath;
@@ -170,9 +170,11 @@ namespace WaDebugTool
             cores = 0;
             string className = @"Win32_Processor";
             ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"select * from " + className);
+            ManagementObjectCollection collection = null;
             try
             {
-                foreach (ManagementObject managementObject in searcher.Get())
+                collection = searcher.Get();
+                foreach (ManagementObject managementObject in collection)
                 {
                     // Adds up across sockets; reset above with _cpuinfo.
                     cores += int.Parse(managementObject["NumberOfCores"].ToString());
@@ -216,6 +218,11 @@ namespace WaDebugTool
                 // Any failure stops the scan, so cores and _cpuinfo can be partially filled.
                 Singleton<WaLogger>.Instance.Error("can't get data because of the followeing error " + ex.Message);
             }//catch
+            finally
+            {
+                if (collection != null) collection.Dispose();
+                searcher.Dispose();
+            }
         }
     }
 }

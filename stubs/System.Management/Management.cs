@@ -16,9 +16,9 @@ namespace System.Management
             _className = query.Substring(query.ToLowerInvariant().LastIndexOf(" from ") + 6).Trim();
         }
 
-        public IEnumerable<ManagementObject> Get()
+        public ManagementObjectCollection Get()
         {
-            List<ManagementObject> objects = new List<ManagementObject>();
+            ManagementObjectCollection objects = new ManagementObjectCollection();
             if (!string.Equals(_className, "Win32_Processor", StringComparison.OrdinalIgnoreCase)) return objects;
 
             // Entries are separated by blank lines; each line is "field : value".
@@ -52,10 +52,22 @@ namespace System.Management
             return objects;
         }
 
+        // Nothing native is held here.
+        public void Dispose()
+        {
+        }
+
         private static string Field(Dictionary<string, string> entry, string name)
         {
             string value;
             return entry.TryGetValue(name, out value) ? value : null;
+        }
+    }
+
+    public class ManagementObjectCollection : List<ManagementObject>, IDisposable
+    {
+        public void Dispose()
+        {
         }
     }
 

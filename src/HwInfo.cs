@@ -36,20 +36,20 @@ namespace WaDebugTool
         /// Returns false only when the executable is missing or its version cannot be read; a major
         /// version absent from the map is still reported, as its number.
         /// </summary>
-        public bool TryGetVersion(OfficeComponent com, out string vv)
+        public bool TryGetVersion(OfficeComponent com, out string version)
         {
-            vv = string.Empty;
+            version = string.Empty;
 
             string strVer;
             int ver = GetMajorVersion(GetComponentPath(com));
             if (_mapFileVersToProductVers.TryGetValue(ver, out strVer))
             {
-                vv = strVer;
+                version = strVer;
                 return true;
             }
             else if (ver > 0)
             {
-                vv = ver.ToString();
+                version = ver.ToString();
                 return true;
             }
 

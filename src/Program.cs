@@ -20,8 +20,8 @@ namespace WaDebugTool
             }
             foreach (OfficeComponent com in Enum.GetValues(typeof(OfficeComponent)))
             {
-                string vv;
-                if (hw.office.TryGetVersion(com, out vv)) data.Add(com, vv, "");
+                string version;
+                if (hw.office.TryGetVersion(com, out version)) data.Add(com, version, "");
                 else data.Add(com, "", "not installed");
             }
 

@@ -49,26 +49,26 @@ namespace WaDebugTool.Tests
             string testFile = typeof(OfficeInfoTests).Assembly.Location;   // FileVersion 16.0.0.0
             string toolFile = typeof(OfficeInfo).Assembly.Location;        // FileVersion 1.0.0.0
             OfficeInfo office = new OfficeInfo();
-            string vv;
+            string version;
             try
             {
                 // Per-user wins over machine-wide.
                 SetEntry(Registry.LocalMachine, "winword.exe", toolFile);
                 SetEntry(Registry.CurrentUser, "winword.exe", testFile);
-                Assert.True(office.TryGetVersion(OfficeComponent.Word, out vv));
-                Assert.Equal("2016", vv);
+                Assert.True(office.TryGetVersion(OfficeComponent.Word, out version));
+                Assert.Equal("2016", version);
 
                 // A per-user entry with no default value falls back to the machine-wide one,
                 // whose major 1 is not in the map and is given as its number.
                 SetEntry(Registry.CurrentUser, "excel.exe", null);
                 SetEntry(Registry.LocalMachine, "excel.exe", toolFile);
-                Assert.True(office.TryGetVersion(OfficeComponent.Excel, out vv));
-                Assert.Equal("1", vv);
+                Assert.True(office.TryGetVersion(OfficeComponent.Excel, out version));
+                Assert.Equal("1", version);
 
                 // An entry whose file is missing is not found.
                 SetEntry(Registry.CurrentUser, "outlook.exe", testFile + ".missing");
-                Assert.False(office.TryGetVersion(OfficeComponent.Outlook, out vv));
-                Assert.Equal(string.Empty, vv);
+                Assert.False(office.TryGetVersion(OfficeComponent.Outlook, out version));
+                Assert.Equal(string.Empty, version);
             }
             finally
             {
